@@ -2,6 +2,7 @@ using System;
 
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 
 using Photino.Components;
 using Photino.Data;
@@ -76,8 +77,8 @@ class Program
 		appBuilder.Services.AddScoped<IImageService, ImageService>();
 		appBuilder.Services.AddScoped<WarningService>();
 
-		// ValidateOnStart checks these five fields when the host is built, so a blank FTP value
-		// stops the app before the window opens.
+		// ValidateOnStart registers a check of these five fields, which runs right after Build
+		// below, so a blank FTP value stops the app before the window opens.
 		appBuilder.Services.AddOptions<FtpSettings>()
 			.Bind(configuration.GetSection("FtpSettings"))
 			.Validate(settings => !string.IsNullOrWhiteSpace(settings.Server), "The FTP server is required.")
@@ -93,6 +94,9 @@ class Program
 
 
 		var app = appBuilder.Build();
+
+		// Photino's builder is no generic host, so nothing else runs the startup validator.
+		app.Services.GetRequiredService<IStartupValidator>().Validate();
 
 		app.MainWindow
 			.SetSize(1920, 1080)

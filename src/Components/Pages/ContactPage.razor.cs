@@ -7,6 +7,7 @@ using System.Collections.Generic;
 
 namespace Photino.Components.Pages
 {
+    [Route("/")]
     [Route("/contact")]
     public partial class ContactPage : ComponentBase
     {

@@ -111,7 +111,7 @@ namespace Photino.Components.Pages
                     __builder3.AddMarkupContent(94, "\r\n\r\n            ");
                     // The extra message is the only optional field. It is multi-line, starts with
                     // 3 lines and grows up to 10.
-                    global::__Blazor.Photino.Components.Pages.DialogContact.TypeInference.CreateMudTextField_11(__builder3, 95, 96, "Extra Message", 97, false, 98, 3, 99, 10, 100, global::MudBlazor.InputSizing.Outline, 101, "This field grows when you enter new lines", 102, global::MudBlazor.Variant.Outlined, 103, contactAddEdit.ExtraMessage, 104, global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => contactAddEdit.ExtraMessage = __value, contactAddEdit.ExtraMessage)));
+                    global::__Blazor.Photino.Components.Pages.DialogContact.TypeInference.CreateMudTextField_11(__builder3, 95, 96, "Extra Message", 97, false, 98, 3, 99, 10, 100, global::MudBlazor.InputSizing.Auto, 101, "This field grows when you enter new lines", 102, global::MudBlazor.Variant.Outlined, 103, contactAddEdit.ExtraMessage, 104, global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => contactAddEdit.ExtraMessage = __value, contactAddEdit.ExtraMessage)));
                 }
                 ));
                 __builder2.CloseComponent();

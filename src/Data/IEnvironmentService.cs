@@ -1,0 +1,7 @@
+namespace Photino.Data
+{
+	public interface IEnvironmentService
+	{
+		string WebRootPath { get; }
+	}
+}
