@@ -4,6 +4,7 @@
 // messages over a WebSocket.
 using System.Net.WebSockets;
 using System.Text;
+using System.Threading.Channels;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -13,6 +14,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 using Photino.NET;
+using Microsoft.Extensions.Logging;
 
 namespace Photino.Blazor
 {
@@ -69,6 +71,7 @@ namespace Photino.Blazor
 
             var builder = WebApplication.CreateSlimBuilder();
             builder.WebHost.UseUrls(baseUri.ToString());
+            builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var web = builder.Build();
             web.UseWebSockets();
             web.Run(async context =>
@@ -109,8 +112,8 @@ namespace Photino.Blazor
             """;
 
         private readonly Uri baseUri;
-        private WebSocket? socket;
-        private readonly SemaphoreSlim sending = new(1, 1);
+        private readonly Channel<string> outgoing = Channel.CreateUnbounded<string>();
+        private CancellationTokenSource? attached;
 
         public BrowserTabWebViewManager(IServiceProvider services, Uri baseUri, IFileProvider files)
             : base(services, Dispatcher.CreateDefault(), baseUri, files, new JSComponentConfigurationStore(), "index.html")
@@ -120,49 +123,42 @@ namespace Photino.Blazor
 
         protected override void NavigateCore(Uri absoluteUri) => Console.WriteLine($"Navigate to {absoluteUri}");
 
-        protected override void SendMessage(string message)
-        {
-            WebSocket? current = socket;
-            if (current is not { State: WebSocketState.Open })
-                return;
-            sending.Wait();
-            try
-            {
-                current.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, CancellationToken.None).GetAwaiter().GetResult();
-            }
-            catch (WebSocketException)
-            {
-            }
-            finally
-            {
-                sending.Release();
-            }
-        }
+        // Called on the renderer's dispatcher, which must not wait on the socket: the message is
+        // queued, and the tab's own loop sends it.
+        protected override void SendMessage(string message) => outgoing.Writer.TryWrite(message);
 
-        public async Task Attach(WebSocket webSocket, CancellationToken cancellation)
+        /// <summary>Carries the messages of a tab until it closes or another tab attaches.</summary>
+        public async Task Attach(WebSocket webSocket, CancellationToken aborted)
         {
-            socket = webSocket;
+            using var tab = CancellationTokenSource.CreateLinkedTokenSource(aborted);
+            Interlocked.Exchange(ref attached, tab)?.Cancel();
+            Task sending = Task.Run(async () =>
+            {
+                await foreach (string message in outgoing.Reader.ReadAllAsync(tab.Token))
+                    await webSocket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, tab.Token);
+            });
+
             var buffer = new byte[64 * 1024];
             var message = new MemoryStream();
-            while (webSocket.State == WebSocketState.Open)
+            try
             {
-                WebSocketReceiveResult result;
-                try
+                while (!sending.IsCompleted)
                 {
-                    result = await webSocket.ReceiveAsync(buffer, cancellation);
+                    WebSocketReceiveResult result = await webSocket.ReceiveAsync(buffer, tab.Token);
+                    if (result.MessageType == WebSocketMessageType.Close)
+                        break;
+                    message.Write(buffer, 0, result.Count);
+                    if (!result.EndOfMessage)
+                        continue;
+                    MessageReceived(baseUri, Encoding.UTF8.GetString(message.ToArray()));
+                    message.SetLength(0);
                 }
-                catch (Exception exception) when (exception is WebSocketException or OperationCanceledException)
-                {
-                    break;
-                }
-                if (result.MessageType == WebSocketMessageType.Close)
-                    break;
-                message.Write(buffer, 0, result.Count);
-                if (!result.EndOfMessage)
-                    continue;
-                MessageReceived(baseUri, Encoding.UTF8.GetString(message.ToArray()));
-                message.SetLength(0);
             }
+            catch (Exception exception) when (exception is WebSocketException or OperationCanceledException)
+            {
+            }
+            tab.Cancel();
+            await sending.ContinueWith(_ => { });
         }
 
         public async Task Respond(HttpContext context)
