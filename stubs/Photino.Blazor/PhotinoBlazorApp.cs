@@ -124,14 +124,22 @@ namespace Photino.Blazor
         protected override void NavigateCore(Uri absoluteUri) => Console.WriteLine($"Navigate to {absoluteUri}");
 
         // Called on the renderer's dispatcher, which must not wait on the socket: the message is
-        // queued, and the tab's own loop sends it.
-        protected override void SendMessage(string message) => outgoing.Writer.TryWrite(message);
+        // queued, and the tab's own loop sends it. With no tab open, it is dropped, as a webview
+        // between two pages drops it.
+        protected override void SendMessage(string message)
+        {
+            if (Volatile.Read(ref attached) != null)
+                outgoing.Writer.TryWrite(message);
+        }
 
         /// <summary>Carries the messages of a tab until it closes or another tab attaches.</summary>
         public async Task Attach(WebSocket webSocket, CancellationToken aborted)
         {
-            using var tab = CancellationTokenSource.CreateLinkedTokenSource(aborted);
+            var tab = CancellationTokenSource.CreateLinkedTokenSource(aborted);
             Interlocked.Exchange(ref attached, tab)?.Cancel();
+            while (outgoing.Reader.TryRead(out _))
+            {
+            }
             Task sending = Task.Run(async () =>
             {
                 await foreach (string message in outgoing.Reader.ReadAllAsync(tab.Token))
@@ -157,6 +165,7 @@ namespace Photino.Blazor
             catch (Exception exception) when (exception is WebSocketException or OperationCanceledException)
             {
             }
+            Interlocked.CompareExchange(ref attached, null, tab);
             tab.Cancel();
             await sending.ContinueWith(_ => { });
         }

@@ -25,6 +25,8 @@ namespace QuestPDF.Drawing
             stream.Dispose();
             byte[] font = memory.ToArray();
 
+            // PDFsharp takes its font resolver once, on first use, and reading the face is a use.
+            UseRegisteredFonts();
             var face = new XGlyphTypeface(XFontSource.GetOrCreateFrom(font));
             lock (Gate)
             {
