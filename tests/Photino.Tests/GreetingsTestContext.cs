@@ -1,0 +1,130 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
+using MudBlazor.Services;
+using Photino.Data;
+using QuestPDF.Drawing;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Photino.Tests;
+
+/// <summary>
+/// The services as Program joins them, over a fresh database that GreetingsPaths.Initialise made
+/// and an emptied media folder, with MudBlazor's popover and dialog providers rendered.
+/// </summary>
+public abstract class GreetingsTestContext : BunitContext
+{
+    protected readonly GreetingsPaths Paths = new();
+    protected readonly IRenderedComponent<MudDialogProvider> Dialogs;
+
+    static GreetingsTestContext()
+    {
+        foreach (string face in new[] { "Regular", "Bold", "Italic", "BoldItalic" })
+            FontManager.RegisterFontFromEmbeddedResource($"Photino.Resources.Fonts.Caladea-{face}.ttf");
+    }
+
+    protected GreetingsTestContext()
+    {
+        File.Delete(Paths.DatabasePath);
+        if (Directory.Exists(Paths.MediaFolder))
+        {
+            foreach (string file in Directory.GetFiles(Paths.MediaFolder))
+                File.Delete(file);
+        }
+        Paths.Initialise();
+
+        IConfiguration configuration = new ConfigurationBuilder()
+            .SetBasePath(AppContext.BaseDirectory)
+            .AddJsonFile("appsettings.json", optional: false)
+            .AddJsonFile("appsettings.Private.json", optional: false)
+            .Build();
+
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        Services.AddMudServices();
+        Services.AddSingleton(Paths);
+        Services.AddScoped<GreetingCardPdfGenerator>();
+        Services.AddScoped<IContactService, ContactService>();
+        Services.AddScoped<IOccasionService, OccasionService>();
+        Services.AddScoped<IMessageService, MessageService>();
+        Services.AddScoped<ISignatureService, SignatureService>();
+        Services.AddScoped<ISenderService, SenderService>();
+        Services.AddScoped<IEmailLogService, EmailLogService>();
+        Services.AddScoped<IEnvironmentService, EnvironmentService>();
+        Services.AddScoped<IImageService, ImageService>();
+        Services.AddScoped<WarningService>();
+        Services.AddOptions<FtpSettings>().Bind(configuration.GetSection("FtpSettings"));
+        Services.AddSingleton<FtpUploader>();
+
+        Render<MudPopoverProvider>();
+        Dialogs = Render<MudDialogProvider>();
+    }
+
+    /// <summary>MudBlazor's services dispose only asynchronously, and xunit disposes synchronously.</summary>
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+            DisposeAsync().AsTask().GetAwaiter().GetResult();
+        else
+            base.Dispose(false);
+    }
+
+    protected ContactService Contacts => new(Paths);
+    protected OccasionService Occasions => new(Paths);
+    protected MessageService Messages => new(Paths);
+    protected SignatureService Signatures => new(Paths);
+    protected SenderService Senders => new(Paths);
+    protected ImageService Images => new(Paths);
+
+    /// <summary>One of each lookup and a contact that uses them all; returns the contact.</summary>
+    protected async Task<Contact> SeedContact(string name = "Alice", string occasion = "Happy Christmas")
+    {
+        await Occasions.OccasionInsert(new Occasion { OccasionName = occasion });
+        await Messages.MessageInsert(new Message { MessageDescription = "Wishes", MessageText = "Best wishes" });
+        await Signatures.SignatureInsert(new Signature { FromSignature = "Rob" });
+        await Senders.SenderInsert(new Sender { SmtpFriendlyName = "Rob", SmtpEmailAddress = "sender@localhost", SmtpPassword = "secret", SmtpHost = "localhost", SmtpPort = 2525 });
+        var contact = new Contact
+        {
+            ContactName = name, ContactEmailAddress = name.ToLowerInvariant() + "@example.com", Salutation = "Dear " + name,
+            OccasionID = (await Occasions.OccasionList()).First().OccasionID, MessageID = (await Messages.MessageList()).First().MessageID,
+            SignatureID = (await Signatures.SignatureList()).First().SignatureID, SenderID = (await Senders.SenderList()).First().SenderID
+        };
+        await Contacts.ContactInsert(contact);
+        return (await Contacts.ContactList()).Single(c => c.ContactName == name);
+    }
+
+    /// <summary>The grid toolbar's icon buttons: Add, Edit, Delete (and Email on Contacts).</summary>
+    protected static void Toolbar<T>(IRenderedComponent<T> page, int button) where T : IComponent =>
+        page.FindAll(".mud-toolbar button")[button].Click();
+
+    protected static void ClickRow<T>(IRenderedComponent<T> page, string text) where T : IComponent =>
+        page.FindAll("tbody tr").First(row => row.TextContent.Contains(text)).Click();
+
+    /// <summary>Clicks the open dialog's button with this text, once it is there.</summary>
+    protected void DialogButton(string text) => Dialogs.WaitForAssertion(() =>
+        Dialogs.FindAll(".mud-dialog button").Last(button => button.TextContent.Trim().Equals(text, StringComparison.OrdinalIgnoreCase)).Click());
+
+    /// <summary>Fills the open dialog's fields in order; a null leaves a field as it is.</summary>
+    protected void Fill(params object?[] values)
+    {
+        Dialogs.WaitForAssertion(() => Assert.NotEmpty(Dialogs.FindAll(".mud-dialog input")));
+        var fields = Dialogs.FindAll(".mud-dialog input:not([type=hidden]):not([readonly]), .mud-dialog textarea");
+        for (int i = 0; i < values.Length; i++)
+        {
+            if (values[i] != null)
+                fields[i].Change(values[i]!.ToString());
+        }
+    }
+
+    /// <summary>Waits for a warning with this text, and dismisses it.</summary>
+    protected void ExpectWarning(string text)
+    {
+        Dialogs.WaitForAssertion(() => Assert.Contains(text, Dialogs.Markup));
+        DialogButton("OK");
+        Dialogs.WaitForAssertion(() => Assert.DoesNotContain(text, Dialogs.Markup));
+    }
+
+    protected void ExpectNoDialog() => Dialogs.WaitForAssertion(() => Assert.Empty(Dialogs.FindAll(".mud-dialog")));
+}
