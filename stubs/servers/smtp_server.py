@@ -21,7 +21,7 @@ class OneLogin:
     def __call__(self, server, session, envelope, mechanism, auth_data):
         accepted = (isinstance(auth_data, LoginPassword)
                     and auth_data.login == self.user and auth_data.password == self.password)
-        return AuthResult(success=accepted)
+        return AuthResult(success=accepted, handled=False)
 
 
 class SaveToFolder:

@@ -25,8 +25,11 @@ if [ ! -f "$state/localhost.pem" ]; then
 fi
 cat /etc/ssl/certs/ca-certificates.crt "$state/ca.pem" > "$state/ca-bundle.pem"
 
-pkill -f "$here/smtp_server.py" || true
-pkill -f "$here/ftp_server.py" || true
+stop() {
+  pkill -f "$here/(smtp|ftp)_server.py" || true
+  while pgrep -f "$here/(smtp|ftp)_server.py" >/dev/null; do sleep 0.1; done
+}
+stop
 nohup /usr/bin/python3 "$here/smtp_server.py" --port 2525 --user sender@localhost --password secret \
   --folder "$state/mail" > "$state/smtp.log" 2>&1 &
 nohup /usr/bin/python3 "$here/ftp_server.py" --user greetings --password greetings --folder "$state/ftp" \
@@ -42,8 +45,7 @@ export SSL_CERT_FILE="$state/ca-bundle.pem" GREETINGS_STUBS="$state"
 if [ $# -gt 0 ]; then
   status=0
   "$@" || status=$?
-  pkill -f "$here/smtp_server.py" || true
-  pkill -f "$here/ftp_server.py" || true
+  stop
   exit $status
 fi
 

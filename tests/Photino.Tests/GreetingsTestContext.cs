@@ -19,6 +19,7 @@ public abstract class GreetingsTestContext : BunitContext
 {
     protected readonly GreetingsPaths Paths = new();
     protected readonly IRenderedComponent<MudDialogProvider> Dialogs;
+    protected readonly IRenderedComponent<MudPopoverProvider> Popovers;
 
     static GreetingsTestContext()
     {
@@ -26,7 +27,8 @@ public abstract class GreetingsTestContext : BunitContext
             FontManager.RegisterFontFromEmbeddedResource($"Photino.Resources.Fonts.Caladea-{face}.ttf");
     }
 
-    protected GreetingsTestContext()
+    /// <summary>MainLayout renders providers of its own, so its test renders none here.</summary>
+    protected GreetingsTestContext(bool withProviders = true)
     {
         File.Delete(Paths.DatabasePath);
         if (Directory.Exists(Paths.MediaFolder))
@@ -58,8 +60,8 @@ public abstract class GreetingsTestContext : BunitContext
         Services.AddOptions<FtpSettings>().Bind(configuration.GetSection("FtpSettings"));
         Services.AddSingleton<FtpUploader>();
 
-        Render<MudPopoverProvider>();
-        Dialogs = Render<MudDialogProvider>();
+        Popovers = withProviders ? Render<MudPopoverProvider>() : null!;
+        Dialogs = withProviders ? Render<MudDialogProvider>() : null!;
     }
 
     /// <summary>MudBlazor's services dispose only asynchronously, and xunit disposes synchronously.</summary>
@@ -113,8 +115,17 @@ public abstract class GreetingsTestContext : BunitContext
         var fields = Dialogs.FindAll(".mud-dialog input:not([type=hidden]):not([readonly]), .mud-dialog textarea");
         for (int i = 0; i < values.Length; i++)
         {
-            if (values[i] != null)
+            if (values[i] == null)
+                continue;
+            // A field bound with Immediate listens to input instead of change.
+            try
+            {
                 fields[i].Change(values[i]!.ToString());
+            }
+            catch (MissingEventHandlerException)
+            {
+                fields[i].Input(values[i]!.ToString());
+            }
         }
     }
 
@@ -125,6 +136,8 @@ public abstract class GreetingsTestContext : BunitContext
         DialogButton("OK");
         Dialogs.WaitForAssertion(() => Assert.DoesNotContain(text, Dialogs.Markup));
     }
+
+    protected string[] Snackbars => Services.GetRequiredService<ISnackbar>().ShownSnackbars.Select(snackbar => snackbar.Message).ToArray();
 
     protected void ExpectNoDialog() => Dialogs.WaitForAssertion(() => Assert.Empty(Dialogs.FindAll(".mud-dialog")));
 }
