@@ -23,6 +23,8 @@ public abstract class GreetingsTestContext : BunitContext
 
     static GreetingsTestContext()
     {
+        // A machine with two busy cores renders more slowly than bUnit's one-second default allows.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         foreach (string face in new[] { "Regular", "Bold", "Italic", "BoldItalic" })
             FontManager.RegisterFontFromEmbeddedResource($"Photino.Resources.Fonts.Caladea-{face}.ttf");
     }
@@ -106,13 +108,14 @@ public abstract class GreetingsTestContext : BunitContext
 
     /// <summary>Clicks the open dialog's button with this text, once it is there.</summary>
     protected void DialogButton(string text) => Dialogs.WaitForAssertion(() =>
-        Dialogs.FindAll(".mud-dialog button").Last(button => button.TextContent.Trim().Equals(text, StringComparison.OrdinalIgnoreCase)).Click());
+        Dialogs.FindAll(".mud-dialog").Last().QuerySelectorAll("button")
+            .Last(button => button.TextContent.Trim().Equals(text, StringComparison.OrdinalIgnoreCase) && !button.HasAttribute("disabled")).Click());
 
     /// <summary>Fills the open dialog's fields in order; a null leaves a field as it is.</summary>
     protected void Fill(params object?[] values)
     {
         Dialogs.WaitForAssertion(() => Assert.NotEmpty(Dialogs.FindAll(".mud-dialog input")));
-        var fields = Dialogs.FindAll(".mud-dialog input:not([type=hidden]):not([readonly]), .mud-dialog textarea");
+        var fields = Dialogs.FindAll(".mud-dialog").Last().QuerySelectorAll("input:not([type=hidden]):not([readonly]), textarea");
         for (int i = 0; i < values.Length; i++)
         {
             if (values[i] == null)
