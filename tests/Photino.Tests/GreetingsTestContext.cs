@@ -111,23 +111,32 @@ public abstract class GreetingsTestContext : BunitContext
         Dialogs.FindAll(".mud-dialog").Last().QuerySelectorAll("button")
             .Last(button => button.TextContent.Trim().Equals(text, StringComparison.OrdinalIgnoreCase) && !button.HasAttribute("disabled")).Click());
 
-    /// <summary>Fills the open dialog's fields in order; a null leaves a field as it is.</summary>
+    /// <summary>
+    /// Fills the newest dialog's fields in order; a null leaves a field as it is. A value typed
+    /// while the dialog is still settling can be lost, so each is typed until the field shows it.
+    /// </summary>
     protected void Fill(params object?[] values)
     {
         Dialogs.WaitForAssertion(() => Assert.NotEmpty(Dialogs.FindAll(".mud-dialog input")));
-        var fields = Dialogs.FindAll(".mud-dialog").Last().QuerySelectorAll("input:not([type=hidden]):not([readonly]), textarea");
+        AngleSharp.Dom.IElement Field(int index) =>
+            Dialogs.FindAll(".mud-dialog").Last().QuerySelectorAll("input:not([type=hidden]):not([readonly]), textarea")[index];
+
         for (int i = 0; i < values.Length; i++)
         {
-            if (values[i] == null)
-                continue;
-            // A field bound with Immediate listens to input instead of change.
-            try
+            string? text = values[i]?.ToString();
+            for (int attempt = 0; text != null && Field(i).GetAttribute("value") != text; attempt++)
             {
-                fields[i].Change(values[i]!.ToString());
-            }
-            catch (MissingEventHandlerException)
-            {
-                fields[i].Input(values[i]!.ToString());
+                Assert.True(attempt < 50, $"The dialog's field {i} does not take '{text}'.");
+                // A field bound with Immediate listens to input instead of change.
+                try
+                {
+                    Field(i).Change(text);
+                }
+                catch (MissingEventHandlerException)
+                {
+                    Field(i).Input(text);
+                }
+                Thread.Sleep(attempt * 20);
             }
         }
     }
