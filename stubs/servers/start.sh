@@ -26,8 +26,8 @@ fi
 cat /etc/ssl/certs/ca-certificates.crt "$state/ca.pem" > "$state/ca-bundle.pem"
 
 stop() {
-  pkill -f "$here/(smtp|ftp)_server.py" || true
-  while pgrep -f "$here/(smtp|ftp)_server.py" >/dev/null; do sleep 0.1; done
+  pkill -f "stubs/servers/(smtp|ftp)_server.py" || true
+  while pgrep -f "stubs/servers/(smtp|ftp)_server.py" >/dev/null; do sleep 0.1; done
 }
 stop
 nohup /usr/bin/python3 "$here/smtp_server.py" --port 2525 --user sender@localhost --password secret \
