@@ -13,8 +13,8 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
-using Photino.NET;
 using Microsoft.Extensions.Logging;
+using Photino.NET;
 
 namespace Photino.Blazor
 {
