@@ -205,41 +205,20 @@ namespace Photino.Blazor
 namespace Photino.NET
 {
     /// <summary>
-    /// Stand-in for Photino's native window: keeps its settings; the title names the served page.
+    /// Stand-in for Photino's native window: a browser tab has no size, icon, dev-tools or log
+    /// settings, so those calls only chain; the title names the served page.
     /// </summary>
     public class PhotinoWindow
     {
         public string Title { get; private set; } = string.Empty;
-        public int Width { get; private set; }
-        public int Height { get; private set; }
-        public string IconFile { get; private set; } = string.Empty;
-        public bool DevToolsEnabled { get; private set; }
-        public int LogVerbosity { get; private set; }
 
-        public PhotinoWindow SetSize(int width, int height)
-        {
-            Width = width;
-            Height = height;
-            return this;
-        }
+        public PhotinoWindow SetSize(int width, int height) => this;
 
-        public PhotinoWindow SetDevToolsEnabled(bool devToolsEnabled)
-        {
-            DevToolsEnabled = devToolsEnabled;
-            return this;
-        }
+        public PhotinoWindow SetDevToolsEnabled(bool devToolsEnabled) => this;
 
-        public PhotinoWindow SetLogVerbosity(int verbosity)
-        {
-            LogVerbosity = verbosity;
-            return this;
-        }
+        public PhotinoWindow SetLogVerbosity(int verbosity) => this;
 
-        public PhotinoWindow SetIconFile(string iconFile)
-        {
-            IconFile = iconFile;
-            return this;
-        }
+        public PhotinoWindow SetIconFile(string iconFile) => this;
 
         public PhotinoWindow SetTitle(string title)
         {
