@@ -35,7 +35,7 @@ namespace Photino.Data
 			// The certificate is accepted only when validation reported no policy errors.
 			client.ValidateCertificate += (control, e) => e.Accept = e.PolicyErrors == System.Net.Security.SslPolicyErrors.None;
 
-			await client.AutoConnect();
+			await client.Connect();
 			// An existing remote file of the same name is replaced.
 			await client.UploadFile(localFilePath, remoteFilePath, FtpRemoteExists.Overwrite, true);
 			await client.Disconnect();

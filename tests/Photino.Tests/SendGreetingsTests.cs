@@ -1,3 +1,5 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using MimeKit;
 using Photino.Components.Pages;
 using Photino.Data;
@@ -109,5 +111,44 @@ public class SendGreetingsTests : GreetingsTestContext
         Assert.Equal(["bob@example.com Success", "dave@example.com Failed"], log.Select(entry => $"{entry.ToEmailAddress} {entry.Status}"));
         string report = mail.Single(m => m.Subject == "Auto Greetings - Successes and failures").HtmlBody;
         Assert.Contains("Greetings could not be sent to:<br /><br />dave@example.com", report);
+    }
+
+    [Fact]
+    public async Task ACardHostWithoutTlsIsGivenNoPasswordAndEachContactIsLoggedAsFailed()
+    {
+        // A plain FTP host on another loopback address: it refuses AUTH TLS and notes each command.
+        using var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Parse("127.0.0.2"), 21);
+        listener.Start();
+        var commands = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                using var connection = await listener.AcceptTcpClientAsync();
+                using var reader = new StreamReader(connection.GetStream());
+                using var writer = new StreamWriter(connection.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+                await writer.WriteLineAsync("220 Plain FTP");
+                for (string? line; (line = await reader.ReadLineAsync()) != null;)
+                {
+                    commands.Enqueue(line.Split(' ')[0]);
+                    await writer.WriteLineAsync(line.StartsWith("USER") ? "331 Password" : line.StartsWith("PASS") ? "230 In" : "502 No");
+                }
+            }
+        });
+        Services.GetRequiredService<IOptions<FtpSettings>>().Value.Server = "127.0.0.2";
+        Sender sender = await Setup();
+        await AddContact("Bob", "Happy Birthday", sender, send: true);
+        await AddContact("Dave", "Happy Birthday", sender, send: true);
+        string[] cardsBefore = Directory.GetFiles(Paths.PdfFolder);
+
+        List<MimeMessage> mail = Send(christmas: false);
+
+        Assert.Contains("AUTH", commands);
+        Assert.DoesNotContain("PASS", commands);
+        Assert.Empty(mail);
+        Assert.Contains("No emails have been sent.", Snackbars);
+        var log = await new EmailLogService(Paths).EmailLogListByFromEmailAddress("sender@localhost");
+        Assert.Equal(["bob@example.com Failed", "dave@example.com Failed"], log.Select(entry => $"{entry.ToEmailAddress} {entry.Status}"));
+        Assert.Equal(cardsBefore, Directory.GetFiles(Paths.PdfFolder));
     }
 }

@@ -216,9 +216,10 @@ namespace Photino.Components.Pages
                 DialogResult? result = await dialog.Result;
 
                 // Cancelling here stops the whole run before any log is cleared or any mail is
-                // sent.
+                // sent, and the grid shows every contact again.
                 if (result is null || result.Canceled)
                 {
+                    await RefreshData();
                     return;
                 }
 
@@ -288,57 +289,58 @@ namespace Photino.Components.Pages
                     ImageCredit = string.IsNullOrWhiteSpace(imageDescription) ? null : imageDescription
                 };
 
-                string generatedPdfPath = await GreetingCardPdfGenerator.GenerateAsync(cardData, generatedCardsDirectory);
-                // The upload runs outside the try block, so a failure here ends the whole loop
-                // with no "Failed" log entry for this contact.
-                await FtpUploader.UploadFileAsync(generatedPdfPath);
-                
-                // Link to the FILE on the server to include in the email
-                string fullFileOnServer = Path.GetFileName(generatedPdfPath);
-                // Only the file name is kept; for example "card.pdf" becomes PublicUrl +
-                // "/card.pdf".
-                fullFileOnServer = FtpOptions.Value.PublicUrl + "/" + fullFileOnServer;
-
-                MimeMessage message = new();
-                message.From.Add(new MailboxAddress(contact.SmtpFriendlyName, contact.SmtpEmailAddress));
-                message.To.Add(new MailboxAddress(contact.ContactName, contact.ContactEmailAddress));
-                message.Subject = subject;
-
-                BodyBuilder bodyBuilder = new();
-                string imageFileOnly = Path.GetFileName(imageFileName);
-                string imagePath = Path.Combine(GreetingsPaths.MediaFolder, imageFileOnly);
-
-                MimeEntity image = bodyBuilder.LinkedResources.Add(imagePath);
-                // A fresh content id ties the embedded image to the cid: reference in the HTML
-                // below.
-                image.ContentId = MimeUtils.GenerateMessageId();
-
-                // Placeholders are replaced in this order; values are inserted as they are,
-                // without HTML encoding.
-                string body = htmlTemplate
-                    .Replace("{{Salutation}}", salutation)
-                    .Replace("{{OccasionName}}", occasionName)
-                    .Replace("{{MessageText}}", messageTextAdjusted)
-                    .Replace("{{FromSignature}}", fromText)
-                    .Replace("{{ExtraMessage}}", extraMessageAdjusted)
-                    .Replace("{{DonationText}}", donationText)
-                    .Replace("{{LinkFileName}}", fullFileOnServer)
-                    .Replace("{{Image}}", $"<img src=\"cid:{image.ContentId}\" alt=\"{imageDescription}\" />");
-
-                bodyBuilder.HtmlBody = body;
-                message.Body = bodyBuilder.ToMessageBody();
-
-                // Overwrites the same file for every message, so only the last message built
-                // remains.
-                using (FileStream stream = System.IO.File.Create("test.eml"))
-                {
-                    message.WriteTo(stream);
-                }
-
+                string generatedPdfPath = string.Empty;
                 using SmtpClient client = new();
 
+                // A card, upload or image that fails is logged as "Failed" below, and the loop
+                // goes on with the next contact.
                 try
                 {
+                    generatedPdfPath = await GreetingCardPdfGenerator.GenerateAsync(cardData, generatedCardsDirectory);
+                    await FtpUploader.UploadFileAsync(generatedPdfPath);
+
+                    // Link to the FILE on the server to include in the email
+                    string fullFileOnServer = Path.GetFileName(generatedPdfPath);
+                    // Only the file name is kept; for example "card.pdf" becomes PublicUrl +
+                    // "/card.pdf".
+                    fullFileOnServer = FtpOptions.Value.PublicUrl + "/" + fullFileOnServer;
+
+                    MimeMessage message = new();
+                    message.From.Add(new MailboxAddress(contact.SmtpFriendlyName, contact.SmtpEmailAddress));
+                    message.To.Add(new MailboxAddress(contact.ContactName, contact.ContactEmailAddress));
+                    message.Subject = subject;
+
+                    BodyBuilder bodyBuilder = new();
+                    string imageFileOnly = Path.GetFileName(imageFileName);
+                    string imagePath = Path.Combine(GreetingsPaths.MediaFolder, imageFileOnly);
+
+                    MimeEntity image = bodyBuilder.LinkedResources.Add(imagePath);
+                    // A fresh content id ties the embedded image to the cid: reference in the HTML
+                    // below.
+                    image.ContentId = MimeUtils.GenerateMessageId();
+
+                    // Placeholders are replaced in this order; values are inserted as they are,
+                    // without HTML encoding.
+                    string body = htmlTemplate
+                        .Replace("{{Salutation}}", salutation)
+                        .Replace("{{OccasionName}}", occasionName)
+                        .Replace("{{MessageText}}", messageTextAdjusted)
+                        .Replace("{{FromSignature}}", fromText)
+                        .Replace("{{ExtraMessage}}", extraMessageAdjusted)
+                        .Replace("{{DonationText}}", donationText)
+                        .Replace("{{LinkFileName}}", fullFileOnServer)
+                        .Replace("{{Image}}", $"<img src=\"cid:{image.ContentId}\" alt=\"{imageDescription}\" />");
+
+                    bodyBuilder.HtmlBody = body;
+                    message.Body = bodyBuilder.ToMessageBody();
+
+                    // Overwrites the same file for every message, so only the last message built
+                    // remains.
+                    using (FileStream stream = System.IO.File.Create("test.eml"))
+                    {
+                        message.WriteTo(stream);
+                    }
+
                     await client.ConnectAsync(
                             contact.SmtpHost,
                             contact.SmtpPort,

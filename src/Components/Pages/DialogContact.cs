@@ -12,10 +12,10 @@ namespace Photino.Components.Pages
     public class DialogContact : ComponentBase
     {
 
-        private IEnumerable<Occasion> occasions;
-        private IEnumerable<Message> messages;
-        private IEnumerable<Signature> signatures;
-        private IEnumerable<Sender> senders;
+        private IEnumerable<Occasion> occasions = Enumerable.Empty<Occasion>();
+        private IEnumerable<Message> messages = Enumerable.Empty<Message>();
+        private IEnumerable<Signature> signatures = Enumerable.Empty<Signature>();
+        private IEnumerable<Sender> senders = Enumerable.Empty<Sender>();
 
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
@@ -57,8 +57,7 @@ namespace Photino.Components.Pages
                     __builder3.AddMarkupContent(42, "\r\n\r\n            ");
                     global::__Blazor.Photino.Components.Pages.DialogContact.TypeInference.CreateMudSelect_3(__builder3, 43, 44, "Select an Occasion", 45, global::MudBlazor.Variant.Outlined, 46, true, 47, true, 48, contactAddEdit.OccasionID, 49, global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<int>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => contactAddEdit.OccasionID = __value, contactAddEdit.OccasionID)), 50, (__builder4) =>
                     {
-                        // This loop runs on every render. If initialisation stopped early, later
-                        // lists such as messages or senders are still null when this runs.
+                        // This loop runs on every render; until the lists are loaded they are empty.
                         foreach (var occasion in occasions)
                         {
                             global::__Blazor.Photino.Components.Pages.DialogContact.TypeInference.CreateMudSelectItem_4(__builder4, 51, 52, occasion.OccasionID, 53, (__builder5) =>

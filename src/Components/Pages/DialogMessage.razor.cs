@@ -167,6 +167,9 @@ namespace Photino.Components.Pages
                 }
                 catch (Exception ex)
                 {
+                    // The caller keeps this message selected, so it gets back the stored values.
+                    messageAddEdit.MessageDescription = originalMessageDescription;
+                    messageAddEdit.MessageText = originalMessageText;
                     Snackbar.Add("Edit Message failed! Error: " + ex.Message, Severity.Error);
                     MudDialog?.Close();
                 }
