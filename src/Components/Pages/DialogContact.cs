@@ -20,21 +20,21 @@ namespace Photino.Components.Pages
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<global::MudBlazor.MudDialog>(0);
-            __builder.AddComponentParameter(1, "Style", (object)"width: 450px;");
-            __builder.AddComponentParameter(2, "Class", (object)"blur dialog-background");
-            __builder.AddComponentParameter(3, "TitleClass", (object)"blur dialog-background-title");
-            __builder.AddComponentParameter(4, "ContentClass", (object)"dialog-background-surface py-5");
-            __builder.AddComponentParameter(5, "ActionsClass", (object)"dialog-background-surface");
+            __builder.AddComponentParameter(1, "Style", "width: 450px;");
+            __builder.AddComponentParameter(2, "Class", "blur dialog-background");
+            __builder.AddComponentParameter(3, "TitleClass", "blur dialog-background-title");
+            __builder.AddComponentParameter(4, "ContentClass", "dialog-background-surface py-5");
+            __builder.AddComponentParameter(5, "ActionsClass", "dialog-background-surface");
             __builder.AddAttribute(6, "TitleContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
                 __builder2.OpenComponent<global::MudBlazor.MudText>(7);
-                __builder2.AddComponentParameter(8, "Typo", (object)(global::MudBlazor.Typo.h6));
+                __builder2.AddComponentParameter(8, "Typo", global::MudBlazor.Typo.h6);
                 __builder2.AddAttribute(9, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                 {
                     __builder3.OpenComponent<global::MudBlazor.MudIcon>(10);
-                    __builder3.AddComponentParameter(11, "Icon", (object)"<rect fill=\"none\" height=\"24\" width=\"24\"/><path d=\"M13.17,4L18,8.83V20H6V4H13.17 M14,2H6C4.9,2,4,2.9,4,4v16c0,1.1,0.9,2,2,2h12c1.1,0,2-0.9,2-2V8L14,2L14,2z M12,14 c1.1,0,2-0.9,2-2c0-1.1-0.9-2-2-2s-2,0.9-2,2C10,13.1,10.9,14,12,14z M16,17.43c0-0.81-0.48-1.53-1.22-1.85 C13.93,15.21,12.99,15,12,15c-0.99,0-1.93,0.21-2.78,0.58C8.48,15.9,8,16.62,8,17.43V18h8V17.43z\"/>"
+                    __builder3.AddComponentParameter(11, "Icon", "<rect fill=\"none\" height=\"24\" width=\"24\"/><path d=\"M13.17,4L18,8.83V20H6V4H13.17 M14,2H6C4.9,2,4,2.9,4,4v16c0,1.1,0.9,2,2,2h12c1.1,0,2-0.9,2-2V8L14,2L14,2z M12,14 c1.1,0,2-0.9,2-2c0-1.1-0.9-2-2-2s-2,0.9-2,2C10,13.1,10.9,14,12,14z M16,17.43c0-0.81-0.48-1.53-1.22-1.85 C13.93,15.21,12.99,15,12,15c-0.99,0-1.93,0.21-2.78,0.58C8.48,15.9,8,16.62,8,17.43V18h8V17.43z\"/>"
                     );
-                    __builder3.AddComponentParameter(12, "Class", (object)"mr-3 mb-n1");
+                    __builder3.AddComponentParameter(12, "Class", "mr-3 mb-n1");
                     __builder3.CloseComponent();
                     __builder3.AddMarkupContent(13, "  \r\n            ");
                     __builder3.AddContent(14, TitleText);
@@ -46,7 +46,7 @@ namespace Photino.Components.Pages
             __builder.AddAttribute(15, "DialogContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
                 __builder2.OpenComponent<global::MudBlazor.MudForm>(16);
-                __builder2.AddComponentParameter(17, "Model", (object)contactAddEdit);
+                __builder2.AddComponentParameter(17, "Model", contactAddEdit);
                 __builder2.AddAttribute(18, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                 {
                     global::__Blazor.Photino.Components.Pages.DialogContact.TypeInference.CreateMudTextField_0(__builder3, 19, 20, "Name", 21, true, 22, global::MudBlazor.Variant.Outlined, 23, "Contact Name is required!", 24, contactAddEdit.ContactName, 25, global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => contactAddEdit.ContactName = __value, contactAddEdit.ContactName)));
@@ -119,7 +119,7 @@ namespace Photino.Components.Pages
             __builder.AddAttribute(105, "DialogActions", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
                 __builder2.OpenComponent<global::MudBlazor.MudButton>(106);
-                __builder2.AddComponentParameter(107, "OnClick", (object)global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, Cancel));
+                __builder2.AddComponentParameter(107, "OnClick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, Cancel));
                 __builder2.AddAttribute(108, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                 {
                     __builder3.AddContent(109, "Cancel");
@@ -128,8 +128,8 @@ namespace Photino.Components.Pages
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(110, "  \r\n        ");
                 __builder2.OpenComponent<global::MudBlazor.MudButton>(111);
-                __builder2.AddComponentParameter(112, "Color", (object)(global::MudBlazor.Color.Primary));
-                __builder2.AddComponentParameter(113, "OnClick", (object)global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, SaveContact));
+                __builder2.AddComponentParameter(112, "Color", global::MudBlazor.Color.Primary);
+                __builder2.AddComponentParameter(113, "OnClick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, SaveContact));
                 __builder2.AddAttribute(114, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                 {
                     __builder3.AddContent(115, ButtonText);

@@ -12,15 +12,15 @@ namespace Photino.Components.Pages
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<global::MudBlazor.MudDialog>(0);
-            __builder.AddComponentParameter(1, "Style", (object)"width: 400px;");
-            __builder.AddComponentParameter(2, "Class", (object)"blur dialog-background");
-            __builder.AddComponentParameter(3, "TitleClass", (object)"blur dialog-background-title");
-            __builder.AddComponentParameter(4, "ContentClass", (object)"dialog-background-surface py-5");
-            __builder.AddComponentParameter(5, "ActionsClass", (object)"dialog-background-surface");
+            __builder.AddComponentParameter(1, "Style", "width: 400px;");
+            __builder.AddComponentParameter(2, "Class", "blur dialog-background");
+            __builder.AddComponentParameter(3, "TitleClass", "blur dialog-background-title");
+            __builder.AddComponentParameter(4, "ContentClass", "dialog-background-surface py-5");
+            __builder.AddComponentParameter(5, "ActionsClass", "dialog-background-surface");
             __builder.AddAttribute(6, "TitleContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
                 __builder2.OpenComponent<global::MudBlazor.MudText>(7);
-                __builder2.AddComponentParameter(8, "Typo", (object)(global::MudBlazor.Typo.h6));
+                __builder2.AddComponentParameter(8, "Typo", global::MudBlazor.Typo.h6);
                 __builder2.AddAttribute(9, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                 {
                     __builder3.AddContent(10, "Enter a description for the image");
@@ -34,8 +34,8 @@ namespace Photino.Components.Pages
                 __builder2.OpenComponent<global::MudBlazor.MudTextField<string>>(12);
                 // Immediate updates input on every keystroke rather than on blur. This keeps the
                 // OK button's enabled state current while the user types.
-                __builder2.AddComponentParameter(13, "Immediate", (object)(true));
-                __builder2.AddComponentParameter(14, "Value", (object)input);
+                __builder2.AddComponentParameter(13, "Immediate", true);
+                __builder2.AddComponentParameter(14, "Value", input);
                 __builder2.AddComponentParameter(15, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => input = __value, input)));
                 __builder2.CloseComponent();
             }
@@ -45,9 +45,9 @@ namespace Photino.Components.Pages
                 __builder2.OpenComponent<global::MudBlazor.MudButton>(17);
                 // OK stays disabled until the text has a character that is not whitespace. This
                 // stops an empty or blank description from being returned.
-                __builder2.AddComponentParameter(18, "Disabled", (object)(string.IsNullOrWhiteSpace(input)));
-                __builder2.AddComponentParameter(19, "OnClick", (object)global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OK));
-                __builder2.AddComponentParameter(20, "Size", (object)(global::MudBlazor.Size.Small));
+                __builder2.AddComponentParameter(18, "Disabled", string.IsNullOrWhiteSpace(input));
+                __builder2.AddComponentParameter(19, "OnClick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, OK));
+                __builder2.AddComponentParameter(20, "Size", global::MudBlazor.Size.Small);
                 __builder2.AddAttribute(21, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                 {
                     __builder3.AddMarkupContent(22, "  \r\n            OK  \r\n        ");

@@ -117,17 +117,17 @@ namespace Photino.Components.Pages
                         toolbar.AddComponentParameter(34, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z\"/>");
                         // Actions are passed as enum names and matched back by string in
                         // OnToolbarClick, so renaming an enum member changes both sides together.
-                        toolbar.AddComponentParameter(35, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(() => OnToolbarClick(ToolbarAction.Add.ToString()))));
+                        toolbar.AddComponentParameter(35, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnToolbarClick(ToolbarAction.Add.ToString())));
                         toolbar.CloseComponent();
 
                         toolbar.OpenComponent<MudIconButton>(37);
                         toolbar.AddComponentParameter(38, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M14.06 9.02l.92.92L5.92 19H5v-.92l9.06-9.06M17.66 3c-.25 0-.51.1-.7.29l-1.83 1.83 3.75 3.75 1.83-1.83c.39-.39.39-1.02 0-1.41l-2.34-2.34c-.2-.2-.45-.29-.71-.29zm-3.6 3.19L3 17.25V21h3.75L17.81 9.94l-3.75-3.75z\"/>");
-                        toolbar.AddComponentParameter(39, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(() => OnToolbarClick(ToolbarAction.Edit.ToString()))));
+                        toolbar.AddComponentParameter(39, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnToolbarClick(ToolbarAction.Edit.ToString())));
                         toolbar.CloseComponent();
 
                         toolbar.OpenComponent<MudIconButton>(41);
                         toolbar.AddComponentParameter(42, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M16 9v10H8V9h8m-1.5-6h-5l-1 1H5v2h14V4h-3.5l-1-1zM18 7H6v12c0 1.1.9 2 2 2h8c1.1 0 2-.9 2-2V7z\"/>");
-                        toolbar.AddComponentParameter(43, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(() => OnToolbarClick(ToolbarAction.Delete.ToString()))));
+                        toolbar.AddComponentParameter(43, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnToolbarClick(ToolbarAction.Delete.ToString())));
                         toolbar.CloseComponent();
                     }));
                     item.AddComponentParameter(44, "ColGroup", (RenderFragment)(cols =>
