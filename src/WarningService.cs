@@ -32,6 +32,6 @@ public class WarningService
         var dialog = await _dialogService.ShowAsync<WarningDialog>("", parameters, options);
         // Awaiting the result keeps the caller blocked until the dialog closes; the returned value
         // itself is ignored.
-        var result = await dialog.Result;
+        await dialog.Result;
     }
 }

@@ -452,7 +452,6 @@ namespace Photino.Components.Pages
                         await SenderService.SenderGetOneByFromEmailAddress(emailLogDistinct.FromEmailAddress);
 
                     string? senderSmtpEmailAddress = sender.SmtpEmailAddress;
-                    string? senderSmtpEmailAddress2 = sender.SmtpEmailAddress;
                     string? senderSmtpFriendlyName = sender.SmtpFriendlyName;
                     string? senderSmtpHost = sender.SmtpHost;
                     int senderSmtpPort = sender.SmtpPort;
@@ -462,8 +461,8 @@ namespace Photino.Components.Pages
                     BodyBuilder bodyBuilder = new() { HtmlBody = fullMessage };
                     mimeMessage.Body = bodyBuilder.ToMessageBody();
 
-                    mimeMessage.From.Add(new MailboxAddress(senderSmtpFriendlyName, senderSmtpEmailAddress2));
-                    mimeMessage.To.Add(new MailboxAddress(senderSmtpFriendlyName, senderSmtpEmailAddress2));
+                    mimeMessage.From.Add(new MailboxAddress(senderSmtpFriendlyName, senderSmtpEmailAddress));
+                    mimeMessage.To.Add(new MailboxAddress(senderSmtpFriendlyName, senderSmtpEmailAddress));
                     mimeMessage.Subject = ReportEmailSubject;
 
                     using SmtpClient client = new();

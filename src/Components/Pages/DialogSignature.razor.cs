@@ -144,8 +144,7 @@ namespace Photino.Components.Pages
                 {
                     // Only a changed name is counted, so any match means another signature already
                     // uses it.
-                    int count = await SignatureService.CountSignaturesByFromSignature(signatureAddEdit.FromSignature);
-                    signatureCount= count;
+                    signatureCount = await SignatureService.CountSignaturesByFromSignature(signatureAddEdit.FromSignature);
 
                     if (signatureCount > 0)
                     {
