@@ -97,10 +97,10 @@ namespace Photino.Data
 			string sqlCommand = "SELECT * FROM Contact WHERE Contact.ContactID = @ContactID";
 			using var connection = new SQLiteConnection(_connectionString);
 			await connection.OpenAsync();
-			var queruResult = await connection.QueryFirstOrDefaultAsync<Contact>(sqlCommand, parameters);
+			var queryResult = await connection.QueryFirstOrDefaultAsync<Contact>(sqlCommand, parameters);
 			// A missing ID throws instead of returning null, so callers must handle the exception
 			// or pass an ID that exists.
-			return queruResult ?? throw new InvalidOperationException("Contact not found");
+			return queryResult ?? throw new InvalidOperationException("Contact not found");
 		}
 
 		public async Task<bool> ContactDeleteByContactID(int ContactID)

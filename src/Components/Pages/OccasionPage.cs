@@ -131,12 +131,12 @@ public class OccasionPage : ComponentBase
     }
 
     // Determines the row style for the DataGrid
-    private string GetRowStyle(Occasion project, int index)
+    private string GetRowStyle(Occasion occasion, int index)
     {
         // Highlighting compares by reference, so after RefreshData reloads the list no row matches
         // until one is clicked again; a null selectedOccasion matches nothing because grid items
         // are never null.
-        return project == selectedOccasion ? "background-color: lightblue;" : "";
+        return occasion == selectedOccasion ? "background-color: lightblue;" : "";
     }
 
     // Sets the selected row when a row is clicked

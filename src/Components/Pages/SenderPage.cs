@@ -305,8 +305,8 @@ namespace Photino.Components.Pages
                 {
                     // The service reports failure as false rather than throwing in this path; both
                     // outcomes reload the list so the grid matches the database.
-                    bool modalResponse = await SenderService.SenderDeleteBySenderID(selectedRowID);
-                    if (modalResponse == true)
+                    bool success = await SenderService.SenderDeleteBySenderID(selectedRowID);
+                    if (success == true)
                     {
                         Snackbar.Add("Sender '" + selectedRowSmtpFriendlyName + "' deleted successfully.", Severity.Success);
                         await RefreshData();
