@@ -83,7 +83,7 @@ namespace Photino.Components.Pages
             }
         }
 
-        int messageCount = new();
+        int messageCount = 0;
         protected async Task SaveMessage()
         {
             // IsNullOrEmpty lets whitespace-only text through, so "  " is saved as a description

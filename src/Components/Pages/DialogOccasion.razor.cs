@@ -69,7 +69,7 @@ namespace Photino.Components.Pages
             }
         }
 
-        public int occasionCount = new();
+        public int occasionCount = 0;
         protected async Task SaveOccasion()
         {
             // Whitespace-only names pass this check.
